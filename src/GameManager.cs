@@ -223,6 +223,8 @@ public class GameManager : SingletonMonobeh<GameManager>
         LoadCoinsCount();
         UpdateByConfig();
         _tapToNext.onClick.AddListener(OnTapToNext);
+        OnFinishLevel += OnFinishGameWin;
+        IronSourceEvents.onRewardedVideoAdRewardedEvent += OnContinueSuccess;
         TurnOffBlur();
         Application.targetFrameRate = 60;
     }
@@ -236,6 +238,7 @@ public class GameManager : SingletonMonobeh<GameManager>
     private void OnDestroy()
     {
         _tapToNext.onClick.RemoveAllListeners();
+        IronSourceEvents.onRewardedVideoAdRewardedEvent -= OnContinueSuccess;
     }
     public void OnFinishPart()
     {

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Scene component that the scripts here only hold a reference to.
+/// </summary>
+public class Coin : MonoBehaviour
+{
+}
