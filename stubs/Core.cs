@@ -433,7 +433,7 @@ namespace UnityEngine
                     behaviour.CallAwake();
                 }
             }
-            ForEachEnabled(behaviours.Where(b => !b._started), b =>
+            ForEachEnabled(behaviours.Where(b => b._awoken && !b._started), b =>
             {
                 b._started = true;
                 b.Send("Start");
