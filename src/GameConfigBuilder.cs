@@ -27,7 +27,7 @@ public class GameConfigBuilder
     public  static GameConfig InitFromWebJson(GameConfig defaultConfig)
     {
         var url = GameManager.Instance.PathsAndUrls.jsonUrl;
-        var client = GetWebClient();
+        using var client = GetWebClient();
         try
         {
             var JsonText = client.DownloadString(url);

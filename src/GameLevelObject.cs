@@ -94,8 +94,8 @@ public class GameLevelObject : SingletonMonobeh<GameLevelObject>
     IEnumerator Move(Transform tr, Vector3 from, Vector3 to, float time, AnimationCurve curve, bool needDestroy = false)
     {
         var startTime = Time.time;
-        // With time 0 the loop never runs and the object does not move.
-        while (Time.time <= startTime + time)
+        // Ends on the exact target even when no frame lands on the end time.
+        while (true)
         {
             var progress = (Time.time - startTime) / time;
             if (progress >= 1f)
@@ -113,9 +113,14 @@ public class GameLevelObject : SingletonMonobeh<GameLevelObject>
 
     public void DestroyCurrent()
     {
-        // Stops running slides, including removals, so a capsule sliding out remains where it
-        // stopped.
+        // Stops running slides, so capsules still sliding out are destroyed here instead.
         StopAllCoroutines();
+        _inTransition = false;
+        foreach (Transform child in transform)
+        {
+            if (child.GetComponent<ObjectRotation>() != null)
+                Destroy(child.gameObject);
+        }
         if (_currentCapsule != null)
         {
             Destroy(_currentCapsule.gameObject);

@@ -54,6 +54,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
 
     public void Hide()
     {
+        _draggable.gameObject.SetActive(false);
         Projectile proj = SingletonMonobeh<GameManager>.Instance.CurrentProjectile;
         if (proj != null)
         {

@@ -98,7 +98,9 @@ public class GameTests
         Assert.Contains("BuyoutPrice: 50", screen);
         Assert.Contains("LevelProgress: 1/3", screen);
         Assert.Contains("Timer: 15", screen);
+        Assert.Null(GameObject.Find("Draggable"));
         screen = Play("wait 15");
+        Assert.NotNull(GameObject.Find("Draggable"));
         Assert.DoesNotContain("BuyoutPrice", screen);
         Assert.Contains("Ammo: 5/5", screen);
         Assert.Contains("coloured 0/3", screen);
