@@ -106,7 +106,7 @@ public static class GameScene
         var winScreen = new GameObject("WinScreen", typeof(RectTransform));
         winScreen.transform.SetParent(canvas, false);
         winScreen.AddComponent<Text>().text = "You win!";
-        LabeledButton("Next", winScreen.transform, "Next").onClick.AddListener(() => SingletonMonobeh<PhasesManager>.Instance.StartLevel());
+        LabeledButton("Next", winScreen.transform, "Next").onClick.AddListener(() => PhasesManager.Instance.StartLevel());
         winScreen.SetActive(false);
 
         Transform lose = Obj("LoseWindow", canvas).transform;

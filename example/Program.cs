@@ -82,7 +82,7 @@ public static class Program
     /// </summary>
     private static string Pull(float fraction)
     {
-        InputManager input = SingletonMonobeh<InputManager>.Instance;
+        InputManager input = InputManager.Instance;
         Input.mousePosition = Vector3.LerpUnclamped(input.TopPosOnScreen, input.BotPosOnScreen, fraction);
         var eventData = new PointerEventData();
         input.OnBeginDrag(eventData);
@@ -117,10 +117,10 @@ public static class Program
     public static string Screen()
     {
         List<string> lines = Object.FindObjectsOfType<Text>().Select(t => t.name + ": " + t.text).ToList();
-        ObjectRotation capsule = SingletonMonobeh<GameLevelObject>.Instance.CurrentCapsule;
+        ObjectRotation capsule = GameLevelObject.Instance.CurrentCapsule;
         if (capsule != null)
         {
-            PartProgress progress = SingletonMonobeh<GameManager>.Instance.CurrentPart.GetProgressReal();
+            PartProgress progress = GameManager.Instance.CurrentPart.GetProgressReal();
             lines.Add(FormattableString.Invariant(
                 $"Capsule at {capsule.transform.position}, turned {capsule.transform.localEulerAngles.y:F0}, coloured {progress.Colorized}/{progress.Total}"));
         }

@@ -32,10 +32,10 @@ public class BonusLevelAims : SingletonMonobeh<BonusLevelAims>
             return;
         }
         _throwsLeft--;
-        SingletonMonobeh<GameManager>.Instance.SetBallsCount(_throwsLeft, _throwsCount);
+        GameManager.Instance.SetBallsCount(_throwsLeft, _throwsCount);
         if (Stopped)
         {
-            SingletonMonobeh<GameManager>.Instance.OnFinish(true);
+            GameManager.Instance.OnFinish(true);
         }
     }
 }

@@ -50,7 +50,7 @@ public class GameLevelObject : SingletonMonobeh<GameLevelObject>
     {
         if (_currentCapsule != null)
         {
-            _currentCapsule.StopRotation(SingletonMonobeh<GameManager>.Instance.Config.game_settings.time_to_change_speed);
+            _currentCapsule.StopRotation(GameManager.Instance.Config.game_settings.time_to_change_speed);
         }
 
     }
@@ -132,8 +132,8 @@ public class GameLevelObject : SingletonMonobeh<GameLevelObject>
     {
         if (_currentCapsule != null)
         {
-            var t1 = SingletonMonobeh<GameManager>.Instance.Config.game_settings.time_to_change_speed;
-            var t2 = SingletonMonobeh<GameManager>.Instance.Config.game_settings.time_to_wait;
+            var t1 = GameManager.Instance.Config.game_settings.time_to_change_speed;
+            var t2 = GameManager.Instance.Config.game_settings.time_to_wait;
             _currentCapsule.SetRotationSquence(sequence, t1, t2);
             // Remembered so ContinueCurrentSequence can restart the same sequence later.
             this._sequence = sequence;

@@ -130,7 +130,7 @@ public class GameManager : SingletonMonobeh<GameManager>
 
     public void LevelRestartButton()
     {
-        SingletonMonobeh<PhasesManager>.Instance.StartLevel();
+        PhasesManager.Instance.StartLevel();
         AnalyticsBroker.OutOfPaintAction(OutOfPaintAction.Replay);
     }
     /// <summary>
@@ -149,7 +149,7 @@ public class GameManager : SingletonMonobeh<GameManager>
         _winScreen.gameObject.SetActive(false);
         _loseWindow.Hide();
         _currentPartIndex = 0;
-        SingletonMonobeh<GameLevelObject>.Instance.DestroyCurrent();
+        GameLevelObject.Instance.DestroyCurrent();
         TryChangePart();
     }
     public void RestartGame()
@@ -253,7 +253,7 @@ public class GameManager : SingletonMonobeh<GameManager>
         StopAllCoroutines();
         // Blocks TrySpawn until SetIncCount or ClearTransition clears the flag again.
         _inTransition = true;
-        SingletonMonobeh<GameLevelObject>.Instance.StopRotateCurrent();
+        GameLevelObject.Instance.StopRotateCurrent();
         if (!fromBonus && !_missedThisTime)
         {
             _amazingDialog.Show(_config.game_settings.reward_for_amazing);
@@ -262,7 +262,7 @@ public class GameManager : SingletonMonobeh<GameManager>
 
         DestroyCurrent();
         RemoveCurrentProjectile();
-        SingletonMonobeh<PhasesManager>.Instance.SetState(GameState.BetweenMiniLevels);
+        PhasesManager.Instance.SetState(GameState.BetweenMiniLevels);
     }
 
     public void PlayConfetti()
@@ -289,7 +289,7 @@ public class GameManager : SingletonMonobeh<GameManager>
     {
         _winScreen.gameObject.SetActive(true);
         TurnOnBlur();
-        SingletonMonobeh<PhasesManager>.Instance.SetState(GameState.WinScreen);
+        PhasesManager.Instance.SetState(GameState.WinScreen);
     }
     /// <summary>
     /// _losed guards against starting GameOver repeatedly, since TrySpawn keeps calling this each
@@ -335,19 +335,19 @@ public class GameManager : SingletonMonobeh<GameManager>
     public void ContinueGameFromLastStarted()
     {
         _continuePressedCount++;
-        SingletonMonobeh<PhasesManager>.Instance.RotateCameraFront();
-        SingletonMonobeh<InputManager>.Instance.Show();
+        PhasesManager.Instance.RotateCameraFront();
+        InputManager.Instance.Show();
         Instance.ProjectilesCountActivatable.Enable();
         _buyOutTimes++;
-        SingletonMonobeh<GameLevelObject>.Instance.JustShowHided();
-        SingletonMonobeh<LevelViewManager>.Instance.Hide();
+        GameLevelObject.Instance.JustShowHided();
+        LevelViewManager.Instance.Hide();
 
         TurnOffBlur();
         _tapToNextPartActivatables.Disable();
         StopAllCoroutines();
         _winScreen.gameObject.SetActive(false);
         _loseWindow.Hide();
-        SingletonMonobeh<GameLevelObject>.Instance.ContinueCurrentSequence();
+        GameLevelObject.Instance.ContinueCurrentSequence();
         UpdateColorizeCountContinue();
 
         // _currentPartIndex was post-incremented when the part was fetched, so minus one is the
@@ -360,21 +360,21 @@ public class GameManager : SingletonMonobeh<GameManager>
     /// </summary>
     IEnumerator GameOver()
     {
-        SingletonMonobeh<PhasesManager>.Instance.SetState(GameState.LoseScreen);
+        PhasesManager.Instance.SetState(GameState.LoseScreen);
         _inTransition = true;
         yield return new WaitForSeconds(_config.game_settings.game_over_delay);
-        SingletonMonobeh<InputManager>.Instance.Hide();
+        InputManager.Instance.Hide();
         Instance.ProjectilesCountActivatable.Disable();
         _loseWindow.Show();
-        AnalyticsBroker.GameOver(SingletonMonobeh<PhasesManager>.Instance.Progress.Currentlevel, _partCounter, _currentScenarioSequenceText);
-        SingletonMonobeh<GameLevelObject>.Instance.StopRotateCurrent();
-        SingletonMonobeh<GameLevelObject>.Instance.JustHide();
-        SingletonMonobeh<LevelViewManager>.Instance.SetLevelViewProgress(GetColorizedState());
-        SingletonMonobeh<LevelViewManager>.Instance.ShowFlashed();
-        SingletonMonobeh<PhasesManager>.Instance.RotateCameraBack();
+        AnalyticsBroker.GameOver(PhasesManager.Instance.Progress.Currentlevel, _partCounter, _currentScenarioSequenceText);
+        GameLevelObject.Instance.StopRotateCurrent();
+        GameLevelObject.Instance.JustHide();
+        LevelViewManager.Instance.SetLevelViewProgress(GetColorizedState());
+        LevelViewManager.Instance.ShowFlashed();
+        PhasesManager.Instance.RotateCameraBack();
         _timerCircle.StartTimer(15f, () =>
         {
-            SingletonMonobeh<PhasesManager>.Instance.StartLevel();
+            PhasesManager.Instance.StartLevel();
         });
     }
 
@@ -442,7 +442,7 @@ public class GameManager : SingletonMonobeh<GameManager>
             return;
         }
 
-        SingletonMonobeh<PhasesManager>.Instance.SetState(GameState.MiniLevel);
+        PhasesManager.Instance.SetState(GameState.MiniLevel);
 
         _currentPart = Instantiate(levelPartObject);
 
@@ -461,21 +461,21 @@ public class GameManager : SingletonMonobeh<GameManager>
         }
         else
         {
-            int index = SingletonMonobeh<PhasesManager>.Instance.DifficultySetup.GetSeqIndex(SingletonMonobeh<GameManager>.Instance.PartCounter);
-            rotationSequence = SingletonMonobeh<GameManager>.Instance.Config.GetSequenceByIndex(SingletonMonobeh<PhasesManager>.Instance.Progress.Currentlevel, index);
+            int index = PhasesManager.Instance.DifficultySetup.GetSeqIndex(PartCounter);
+            rotationSequence = Config.GetSequenceByIndex(PhasesManager.Instance.Progress.Currentlevel, index);
         }
         _currentScenarioSequenceText = "";
 
-        PlayerProgress currentProgress = SingletonMonobeh<PhasesManager>.Instance.Progress;
+        PlayerProgress currentProgress = PhasesManager.Instance.Progress;
 
         ClearContinueCounter();
-        string seqText = SingletonMonobeh<PhasesManager>.Instance.DifficultySetup.ToString(SingletonMonobeh<GameManager>.Instance.PartCounter);
+        string seqText = PhasesManager.Instance.DifficultySetup.ToString(PartCounter);
         _seqCounter.text = seqText;
         _currentScenarioSequenceText = seqText;
 
         AnalyticsBroker.MiniLevelStart(currentProgress.Currentlevel, _currentPartIndex - 1, _currentScenarioSequenceText);
 
-        SingletonMonobeh<GameLevelObject>.Instance.PlaceNewObject(_currentPart.transform, rotationSequence, () =>
+        GameLevelObject.Instance.PlaceNewObject(_currentPart.transform, rotationSequence, () =>
         {
             DestroyCurrentCoin();
             SpawnCoin();
@@ -542,7 +542,7 @@ public class GameManager : SingletonMonobeh<GameManager>
             _current.Throw(position, _config.game_settings.fly_time, _missTarget.position.z, OnProjectileResult);
             _lastUseTime = Time.time;
             RemoveCurrentProjectile();
-            SingletonMonobeh<BonusLevelAims>.Instance.UpdateProjectilesCount();
+            BonusLevelAims.Instance.UpdateProjectilesCount();
         }
     }
 
@@ -673,9 +673,9 @@ public class GameManager : SingletonMonobeh<GameManager>
     {
         if (_current == null && _lastUseTime + SpawnTime < Time.time && !_inTransition)
         {
-            if (!SingletonMonobeh<BonusLevelAims>.Instance.Stopped)
+            if (!BonusLevelAims.Instance.Stopped)
             {
-                if (SingletonMonobeh<BonusLevelAims>.Instance.TryGetSpwan())
+                if (BonusLevelAims.Instance.TryGetSpwan())
                 {
                     Spawn();
                 }
@@ -744,7 +744,7 @@ public class GameManager : SingletonMonobeh<GameManager>
 
     public void AddCoinsCount(int count)
     {
-        SingletonMonobeh<CoinsUiSpawner>.Instance.SpawnCoins(count, _coinsView.AddCoins);
+        CoinsUiSpawner.Instance.SpawnCoins(count, _coinsView.AddCoins);
     }
 
     void RemoveCoinsCount(int count)

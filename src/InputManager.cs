@@ -55,7 +55,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
     public void Hide()
     {
         _draggable.gameObject.SetActive(false);
-        Projectile proj = SingletonMonobeh<GameManager>.Instance.CurrentProjectile;
+        Projectile proj = GameManager.Instance.CurrentProjectile;
         if (proj != null)
         {
             proj.gameObject.SetActive(false);
@@ -65,7 +65,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
     public void Show()
     {
         _draggable.gameObject.SetActive(true);
-        Projectile proj = SingletonMonobeh<GameManager>.Instance.CurrentProjectile;
+        Projectile proj = GameManager.Instance.CurrentProjectile;
         if (proj != null)
         {
             proj.gameObject.SetActive(true);
@@ -105,7 +105,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
         _lastThrowStrength = 1 - way;
         if (way >= 0.1f)
         {
-            SingletonMonobeh<GameManager>.Instance.ThrowWithPower(GetPositiom(_lastThrowStrength));
+            GameManager.Instance.ThrowWithPower(GetPositiom(_lastThrowStrength));
         }
         StartInertiaAnimation();
     }
@@ -193,11 +193,11 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
         {
             _draggable.position = _minRange.position;
             _sphere.position = _draggable.position;
-            SingletonMonobeh<TutorialManager>.Instance.SetState(TutorialState.Hand);
+            TutorialManager.Instance.SetState(TutorialState.Hand);
         }
         else
         {
-            SingletonMonobeh<TutorialManager>.Instance.SetState(TutorialState.Trajectory);
+            TutorialManager.Instance.SetState(TutorialState.Trajectory);
         }
 
         UpdateProjectile();
@@ -206,7 +206,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
     void UpdateProjectile()
     {
 
-        Projectile projectile = SingletonMonobeh<GameManager>.Instance.CurrentProjectile;
+        Projectile projectile = GameManager.Instance.CurrentProjectile;
         if (projectile)
         {
             projectile.transform.position = _sphere.position;
@@ -230,8 +230,8 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
         Vector3 startPoint = _sphere.position;
         endPoint = GetPositiom(1 - Way);
 
-        var curveY = SingletonMonobeh<GameManager>.Instance.CurveY;
-        var curveSpeedFade = SingletonMonobeh<GameManager>.Instance.CurveSpeedFade;
+        var curveY = GameManager.Instance.CurveY;
+        var curveSpeedFade = GameManager.Instance.CurveSpeedFade;
         for (int i = 0; i < TRAJECTORY_STEPS; i++)
         {
             float calculateWay = (step * i) + (step * originWay);

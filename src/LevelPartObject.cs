@@ -30,7 +30,7 @@ public class LevelPartObject : MonoBehaviour
         piece.GetComponent<Renderer>().material = material;
         if (ColorizeLeft() == 0)
         {
-            SingletonMonobeh<GameManager>.Instance.OnFinishPart();
+            GameManager.Instance.OnFinishPart();
         }
     }
 

@@ -12,7 +12,7 @@ public class LoseScreen : MonoBehaviour
     public void Show()
     {
         gameObject.SetActive(true);
-        _buyoutPrice.text = SingletonMonobeh<GameManager>.Instance.BuyoutPrice.ToString();
+        _buyoutPrice.text = GameManager.Instance.BuyoutPrice.ToString();
     }
 
     public void Hide()

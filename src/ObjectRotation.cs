@@ -47,7 +47,7 @@ public class ObjectRotation : MonoBehaviour
     void Update()
     {
         Vector3 angles = transform.localEulerAngles;
-        angles.y += _speed * SingletonMonobeh<GameManager>.Instance.ContinueMultiplier * Time.deltaTime;
+        angles.y += _speed * GameManager.Instance.ContinueMultiplier * Time.deltaTime;
         transform.localEulerAngles = angles;
     }
 }

@@ -18,7 +18,7 @@ public class PhasesManager : SingletonMonobeh<PhasesManager>
 
     void Start()
     {
-        SingletonMonobeh<GameManager>.Instance.OnFinishLevel += OnFinishLevel;
+        GameManager.Instance.OnFinishLevel += OnFinishLevel;
         StartLevel();
     }
 
@@ -29,7 +29,7 @@ public class PhasesManager : SingletonMonobeh<PhasesManager>
 
     public void StartLevel()
     {
-        SingletonMonobeh<GameManager>.Instance.LevelStart(_levels[_progress.Currentlevel % _levels.Count]);
+        GameManager.Instance.LevelStart(_levels[_progress.Currentlevel % _levels.Count]);
     }
 
     public void SetState(GameState state)
@@ -37,7 +37,7 @@ public class PhasesManager : SingletonMonobeh<PhasesManager>
         Debug.Log("State: " + state);
         if (state == GameState.MiniLevel)
         {
-            SingletonMonobeh<InputManager>.Instance.Show();
+            InputManager.Instance.Show();
         }
     }
 

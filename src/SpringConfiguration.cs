@@ -17,5 +17,5 @@ public class SpringConfiguration : MonoBehaviour
     public Vector3 TopPosition => _target.position + Vector3.up * Settings.topTarget;
     public Vector3 BotPosition => _target.position + Vector3.up * Settings.botTarget;
 
-    private GameSettings Settings => SingletonMonobeh<GameManager>.Instance.Config.game_settings;
+    private GameSettings Settings => GameManager.Instance.Config.game_settings;
 }

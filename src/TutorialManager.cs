@@ -14,11 +14,11 @@ public class TutorialManager : SingletonMonobeh<TutorialManager>
     public void SetState(TutorialState state)
     {
         _hand.SetActive(state == TutorialState.Hand);
-        bool showTrajectory = SingletonMonobeh<GameManager>.Instance.DebugTrajectoryOn.Value && state == TutorialState.Trajectory;
+        bool showTrajectory = GameManager.Instance.DebugTrajectoryOn.Value && state == TutorialState.Trajectory;
         _trajectory.gameObject.SetActive(showTrajectory);
         if (showTrajectory)
         {
-            Vector3[] points = SingletonMonobeh<InputManager>.Instance.GetTrajectory(out Vector3 endPoint);
+            Vector3[] points = InputManager.Instance.GetTrajectory(out Vector3 endPoint);
             int i = 0;
             foreach (Transform dot in _trajectory)
             {

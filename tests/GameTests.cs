@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class GameTests
 {
-    private static GameManager Game => SingletonMonobeh<GameManager>.Instance;
+    private static GameManager Game => GameManager.Instance;
 
     private static string Begin(int level = 0, int coins = 0, string url = null)
     {
@@ -70,7 +70,7 @@ public class GameTests
         Assert.Contains("Amazing: +50", screen);
         Assert.Contains("Coins: 50", screen);
         Assert.Contains("TapToNext: Tap to next", screen);
-        ObjectRotation old = SingletonMonobeh<GameLevelObject>.Instance.CurrentCapsule;
+        ObjectRotation old = GameLevelObject.Instance.CurrentCapsule;
         screen = Play("press TapToNext");
         Assert.Contains("PartCounter: Level 2", screen);
         Assert.Contains("coloured 0/3", screen);
