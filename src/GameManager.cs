@@ -550,11 +550,11 @@ public class GameManager : SingletonMonobeh<GameManager>
     {
         get
         {
-            if (_сamera == null)
+            if (_camera == null)
             {
-                _сamera = Camera.main;
+                _camera = Camera.main;
             }
-            return _сamera;
+            return _camera;
         }
     }
 
@@ -595,7 +595,7 @@ public class GameManager : SingletonMonobeh<GameManager>
     private AnimationCurve _curveY;
     [SerializeField]
     private AnimationCurve _curveSpeedFade;
-    private Camera _сamera;
+    private Camera _camera;
 
     [SerializeField]
     Activatable _projectilesCountActivatable;

@@ -39,7 +39,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
     [SerializeField]
     float _timeToCoward = 0.2f;
 
-    private Camera _сamera;
+    private Camera _camera;
 
     [SerializeField]
     SkinnedMeshRenderer _renderer;
@@ -118,11 +118,11 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
     {
         get
         {
-            if (_сamera == null)
+            if (_camera == null)
             {
-                _сamera = Camera.main;
+                _camera = Camera.main;
             }
-            return _сamera;
+            return _camera;
         }
     }
 
