@@ -17,7 +17,7 @@ public class BonusLevelAims : SingletonMonobeh<BonusLevelAims>
         _throwsLeft = _throwsCount;
     }
 
-    public bool TryGetSpwan()
+    public bool TryGetSpawn()
     {
         return !Stopped;
     }

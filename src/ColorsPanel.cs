@@ -13,7 +13,7 @@ public class ColorsPanel : MonoBehaviour
 
     public event Action<int> OnToggled;
 
-    public void InitByIndixies(List<int> indices, MaterialsLib lib)
+    public void InitByIndices(List<int> indices, MaterialsLib lib)
     {
         foreach (int index in indices)
         {

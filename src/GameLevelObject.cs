@@ -134,7 +134,7 @@ public class GameLevelObject : SingletonMonobeh<GameLevelObject>
         {
             var t1 = GameManager.Instance.Config.game_settings.time_to_change_speed;
             var t2 = GameManager.Instance.Config.game_settings.time_to_wait;
-            _currentCapsule.SetRotationSquence(sequence, t1, t2);
+            _currentCapsule.SetRotationSequence(sequence, t1, t2);
             // Remembered so ContinueCurrentSequence can restart the same sequence later.
             this._sequence = sequence;
         }

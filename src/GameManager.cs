@@ -606,7 +606,7 @@ public class GameManager : SingletonMonobeh<GameManager>
     private CoinsCountView _coinsView;
     [SerializeField]
     private CountSlider _projectilesCountSlider;
-    List<int> SimplePanelIndixies
+    List<int> SimplePanelIndices
     {
         get
         {
@@ -649,7 +649,7 @@ public class GameManager : SingletonMonobeh<GameManager>
     {
         UpdateColorOfCurrent();
         _simpleColorsPanel.OnToggled += OnColorIndexChanged;
-        _simpleColorsPanel.InitByIndixies(SimplePanelIndixies, _lib);
+        _simpleColorsPanel.InitByIndices(SimplePanelIndices, _lib);
     }
     public event Action<bool> OnProjectileAchieve;
     void OnProjectileResult(bool b)
@@ -675,7 +675,7 @@ public class GameManager : SingletonMonobeh<GameManager>
         {
             if (!BonusLevelAims.Instance.Stopped)
             {
-                if (BonusLevelAims.Instance.TryGetSpwan())
+                if (BonusLevelAims.Instance.TryGetSpawn())
                 {
                     Spawn();
                 }

@@ -85,7 +85,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
     /// <summary>
     /// way 0 gives TopPosition and 1 gives BotPosition.
     /// </summary>
-    Vector3 GetPositiom(float way)
+    Vector3 GetPosition(float way)
     {
         return Vector3.Lerp(_springConfiguration.TopPosition, _springConfiguration.BotPosition, way);
     }
@@ -105,7 +105,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
         _lastThrowStrength = 1 - way;
         if (way >= 0.1f)
         {
-            GameManager.Instance.ThrowWithPower(GetPositiom(_lastThrowStrength));
+            GameManager.Instance.ThrowWithPower(GetPosition(_lastThrowStrength));
         }
         StartInertiaAnimation();
     }
@@ -228,7 +228,7 @@ public class InputManager : SingletonMonobeh<InputManager>, IBeginDragHandler, I
         float step = 1f / TRAJECTORY_STEPS;
 
         Vector3 startPoint = _sphere.position;
-        endPoint = GetPositiom(1 - Way);
+        endPoint = GetPosition(1 - Way);
 
         var curveY = GameManager.Instance.CurveY;
         var curveSpeedFade = GameManager.Instance.CurveSpeedFade;

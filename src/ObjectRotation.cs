@@ -8,7 +8,7 @@ public class ObjectRotation : MonoBehaviour
 {
     private float _speed;
 
-    public void SetRotationSquence(RotationSequence sequence, float timeToChangeSpeed, float timeToWait)
+    public void SetRotationSequence(RotationSequence sequence, float timeToChangeSpeed, float timeToWait)
     {
         StopAllCoroutines();
         StartCoroutine(PlaySequence(sequence, timeToChangeSpeed, timeToWait));
