@@ -30,11 +30,11 @@ public class GameConfigBuilder
         using var client = GetWebClient();
         try
         {
-            var JsonText = client.DownloadString(url);
-            var gameConfig = JsonUtility.FromJson<GameConfig>(JsonText);
+            var jsonText = client.DownloadString(url);
+            var gameConfig = JsonUtility.FromJson<GameConfig>(jsonText);
             // Saved only after parsing succeeded, so text that fails to parse never replaces the
             // last good copy.
-            PlayerPrefs.SetString("JsonSettings", JsonText);
+            PlayerPrefs.SetString("JsonSettings", jsonText);
             return gameConfig;
         }
         catch(Exception e)

@@ -132,9 +132,9 @@ public class GameLevelObject : SingletonMonobeh<GameLevelObject>
     {
         if (_currentCapsule != null)
         {
-            var t1 = GameManager.Instance.Config.game_settings.time_to_change_speed;
-            var t2 = GameManager.Instance.Config.game_settings.time_to_wait;
-            _currentCapsule.SetRotationSequence(sequence, t1, t2);
+            var timeToChangeSpeed = GameManager.Instance.Config.game_settings.time_to_change_speed;
+            var timeToWait = GameManager.Instance.Config.game_settings.time_to_wait;
+            _currentCapsule.SetRotationSequence(sequence, timeToChangeSpeed, timeToWait);
             // Remembered so ContinueCurrentSequence can restart the same sequence later.
             this._sequence = sequence;
         }

@@ -89,8 +89,8 @@ public class GameManager : SingletonMonobeh<GameManager>
         int partsCount = _levelSet.PartsCount;
         for (int i = 0; i < partsCount; i++)
         {
-            LevelPartObject partProgress = _levelSet.GetByIndex(i);
-            _progresses.Add(partProgress.GetProgressAsFull());
+            LevelPartObject levelPart = _levelSet.GetByIndex(i);
+            _progresses.Add(levelPart.GetProgressAsFull());
         }
         // The current part is appended after all parts of the set, so it appears twice in the
         // result when it belongs to the set.
@@ -109,8 +109,8 @@ public class GameManager : SingletonMonobeh<GameManager>
         int partsCount = _partCounter - 1;
         for (int i = 0; i < partsCount; i++)
         {
-            LevelPartObject partProgress = _levelSet.GetByIndex(i);
-            _progresses.Add(partProgress.GetProgressAsFull());
+            LevelPartObject levelPart = _levelSet.GetByIndex(i);
+            _progresses.Add(levelPart.GetProgressAsFull());
         }
         _progresses.Add(_currentPart.GetProgressReal());
 
@@ -495,16 +495,16 @@ public class GameManager : SingletonMonobeh<GameManager>
     /// </summary>
     void UpdateColorizeCount()
     {
-        int countOfgents = (int)Math.Ceiling(_currentPart.ColorizeLeft() * _config.game_settings.color_multiplicator);
-        SetIncCount(countOfgents);
+        int countOfInc = (int)Math.Ceiling(_currentPart.ColorizeLeft() * _config.game_settings.color_multiplicator);
+        SetIncCount(countOfInc);
     }
     /// <summary>
     /// A continue grants exactly the remaining parts plus two spare shots, without the multiplier.
     /// </summary>
     void UpdateColorizeCountContinue()
     {
-        int countOfgents = _currentPart.ColorizeLeft() + 2;
-        SetIncCount(countOfgents);
+        int countOfInc = _currentPart.ColorizeLeft() + 2;
+        SetIncCount(countOfInc);
     }
     /// <summary>
     /// Starting an ammo count also clears the lose and transition flags so spawning resumes.
@@ -652,13 +652,13 @@ public class GameManager : SingletonMonobeh<GameManager>
         _simpleColorsPanel.InitByIndices(SimplePanelIndices, _lib);
     }
     public event Action<bool> OnProjectileAchieve;
-    void OnProjectileResult(bool b)
+    void OnProjectileResult(bool achieved)
     {
-        if (!b)
+        if (!achieved)
         {
             _missedThisTime = true;
         }
-        OnProjectileAchieve?.Invoke(b);
+        OnProjectileAchieve?.Invoke(achieved);
     }
     void Update()
     {

@@ -4,7 +4,7 @@ using System.Net;
 /// <summary>
 /// WebClient that keeps cookies across requests through one shared container.
 /// </summary>
-public class WebClientEx : System.Net.WebClient
+public class WebClientEx : WebClient
 {
     readonly private CookieContainer container = new CookieContainer();
 
